@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
 using DiscordRPC;
+using Button = System.Windows.Forms.Button;
 
 namespace BasicRichPresenceApp
 {
@@ -22,6 +23,16 @@ namespace BasicRichPresenceApp
         public string mainLine = "";
         public DiscordRpcClient client;
         public TextBox tbx;
+        /// <summary>
+        /// Sized so that every control of both pages is visible. The backup is loaded before the
+        /// main page is built, so the fields show what it holds.
+        /// </summary>
+        public Form1()
+        {
+            ClientSize = new Size(340, 295);
+            LoadData();
+            LoadMainPage();
+        }
         /// <summary>
         /// int.Parse on slots 4 and 5 and bool.Parse on slot 40 throw on null or non-numeric text.
         /// The Connect click handler does not catch, so such input ends the click with an
@@ -89,7 +100,7 @@ namespace BasicRichPresenceApp
             client.OnJoin += async (sender, e) =>
             {
 
-                setInfoText(e.JoinSecret);
+                setInfoText(e.Secret);
             };
 
 
@@ -398,9 +409,6 @@ namespace BasicRichPresenceApp
                 {
                     string lt = r.ReadLine();
                     myargs[i] = lt;
-                    // Every loaded line is echoed to the status box, so the last line read is what
-                    // remains.
-                    setInfoText(lt);
 
 
 
