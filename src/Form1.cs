@@ -170,12 +170,15 @@ namespace BasicRichPresenceApp
                 Controls.Add(tbx4);
 
                 Button btnAssetInfo = new Button();
+                Button btnConnect = new Button();
+                Button btnSaveData = new Button();
                 btnAssetInfo.Text = "Assets Info";
                 btnAssetInfo.Location = new Point(10, 175);
                 btnAssetInfo.Size = new Size(150, 30);
 
                 btnAssetInfo.Click += (o, eventhandler) =>
                 {
+                    CopyBoxes();
 
                     // The assets page is built first and the main page controls are removed after
                     // it. Until they are removed, both sets of controls overlap.
@@ -185,19 +188,21 @@ namespace BasicRichPresenceApp
                     Controls.Remove(l3);
                     Controls.Remove(l4);
                     Controls.Remove(btnAssetInfo);
+                    Controls.Remove(btnConnect);
+                    Controls.Remove(btnSaveData);
                     Controls.Remove(tbx);
                     Controls.Remove(tbx2);
                     Controls.Remove(tbx3);
                     Controls.Remove(tbx4);
                 };
 
-                Button btnConnect = new Button();
                 btnConnect.Text = "Connect";
                 btnConnect.Location = new Point(10, 215);
                 btnConnect.Size = new Size(150, 30);
 
                 btnConnect.Click += (o, eventhandler) =>
                 {
+                    CopyBoxes();
 
                     ConnectToDiscord();
 
@@ -207,24 +212,26 @@ namespace BasicRichPresenceApp
 
                 };
 
-                Button btnSaveData = new Button();
                 btnSaveData.Text = "Save";
                 btnSaveData.Location = new Point(10, 255);
                 btnSaveData.Size = new Size(150, 30);
 
                 btnSaveData.Click += (o, eventhandler) =>
                 {
+                    CopyBoxes();
                     SaveData();
 
 
                 };
 
-                // This copies the box text only once, at build time, so later edits never reach
-                // myargs.
-                myargs[2] = tbx.Text;
-                myargs[0] = tbx2.Text;
-                myargs[4] = tbx3.Text;
-                myargs[5] = tbx4.Text;
+                // Every button of this page copies the box text into myargs before it acts.
+                void CopyBoxes()
+                {
+                    myargs[2] = tbx.Text;
+                    myargs[0] = tbx2.Text;
+                    myargs[4] = tbx3.Text;
+                    myargs[5] = tbx4.Text;
+                }
 
 
 
@@ -318,6 +325,7 @@ namespace BasicRichPresenceApp
 
                 btnMain.Click += (o, eventhandler) =>
                 {
+                    CopyBoxes();
 
                     LoadMainPage();
                     Controls.Remove(l2);
@@ -331,11 +339,14 @@ namespace BasicRichPresenceApp
                     Controls.Remove(tbx5);
                 };
 
-                // As on the main page, this captures the values only at build time.
-                myargs[6] = tbx2.Text;
-                myargs[7] = tbx3.Text;
-                myargs[8] = tbx4.Text;
-                myargs[9] = tbx5.Text;
+                // As on the main page, the button copies the box text into myargs before it acts.
+                void CopyBoxes()
+                {
+                    myargs[6] = tbx2.Text;
+                    myargs[7] = tbx3.Text;
+                    myargs[8] = tbx4.Text;
+                    myargs[9] = tbx5.Text;
+                }
 
                 Controls.Add(btnMain);
            

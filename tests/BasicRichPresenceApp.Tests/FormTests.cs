@@ -38,6 +38,34 @@ namespace BasicRichPresenceApp.Tests
             return form.Controls.OfType<TextBox>().Single(t => t.Top == label.Top);
         }
 
+        static void Click(Form1 form, string text)
+        {
+            form.Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
+        }
+
+        static readonly string[] MainPage = { "State:", "Details:", "MaxSize:", "Time:" };
+        static readonly string[] AssetsPage =
+            { "Large Image Key:", "Large Image Text:", "Small Image Key:", "Small Image Text:" };
+
+        /// <summary>
+        /// Types the caption itself into each of the page's boxes.
+        /// </summary>
+        static void Type(Form1 form, string[] page)
+        {
+            foreach (string caption in page)
+            {
+                Box(form, caption).Text = caption;
+            }
+        }
+
+        static void AssertTyped(Form1 form, string[] page)
+        {
+            foreach (string caption in page)
+            {
+                Assert.Equal(caption, Box(form, caption).Text);
+            }
+        }
+
         [Fact]
         public void StartFillsTheFieldsFromTheBackup()
         {
@@ -64,6 +92,45 @@ namespace BasicRichPresenceApp.Tests
             using (new Form1())
             {
                 Assert.Equal(50, File.ReadAllLines(Backup).Length);
+            }
+        }
+    
+        [Fact]
+        public void TypedValuesSurviveThePageSwaps()
+        {
+            using (Form1 form = new Form1())
+            {
+                form.Show();
+                Type(form, MainPage);
+                Click(form, "Assets Info");
+                Type(form, AssetsPage);
+                Click(form, "Main Page");
+                AssertTyped(form, MainPage);
+                Click(form, "Assets Info");
+                AssertTyped(form, AssetsPage);
+            }
+        }
+
+        [Fact]
+        public void SaveWritesTheTypedValuesAndTheNextStartShowsThem()
+        {
+            using (Form1 form = new Form1())
+            {
+                form.Show();
+                Click(form, "Assets Info");
+                Type(form, AssetsPage);
+                Click(form, "Main Page");
+                Type(form, MainPage);
+                Click(form, "Save");
+            }
+
+            string[] lines = File.ReadAllLines(Backup);
+            Assert.Equal(new[] { "Details:", "State:", "MaxSize:", "Time:" },
+                new[] { lines[0], lines[2], lines[4], lines[5] });
+            Assert.Equal(AssetsPage, lines.Skip(6).Take(4));
+            using (Form1 form = new Form1())
+            {
+                AssertTyped(form, MainPage);
             }
         }
     }
