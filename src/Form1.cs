@@ -126,6 +126,7 @@ namespace BasicRichPresenceApp
                 Label l = new Label();
                 l.Text = "State:";
                 l.Location = new Point(10, 10);
+                l.AutoSize = true;
                 Controls.Add(l);
 
                 // tbx is also the target of setInfoText, so status text overwrites the State
@@ -139,6 +140,7 @@ namespace BasicRichPresenceApp
                 Label l2 = new Label();
                 l2.Text = "Details:";
                 l2.Location = new Point(10, 50);
+                l2.AutoSize = true;
                 Controls.Add(l2);
 
                 TextBox tbx2 = new TextBox();
@@ -150,6 +152,7 @@ namespace BasicRichPresenceApp
                 Label l3 = new Label();
                 l3.Text = "MaxSize:";
                 l3.Location = new Point(10, 90);
+                l3.AutoSize = true;
                 Controls.Add(l3);
 
                 TextBox tbx3 = new TextBox();
@@ -161,6 +164,7 @@ namespace BasicRichPresenceApp
                 Label l4 = new Label();
                 l4.Text = "Time:";
                 l4.Location = new Point(10, 130);
+                l4.AutoSize = true;
                 Controls.Add(l4);
 
                 TextBox tbx4 = new TextBox();

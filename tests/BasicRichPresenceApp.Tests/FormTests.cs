@@ -86,6 +86,31 @@ namespace BasicRichPresenceApp.Tests
             }
         }
 
+        /// <summary>
+        /// Every control lies inside the window and no control covers another.
+        /// </summary>
+        static void AssertFullyVisible(Form1 form)
+        {
+            Control[] controls = form.Controls.Cast<Control>().ToArray();
+            foreach (Control c in controls)
+            {
+                Assert.True(form.ClientRectangle.Contains(c.Bounds), c.Text + " is cut off");
+                Assert.DoesNotContain(controls, o => o != c && o.Bounds.IntersectsWith(c.Bounds));
+            }
+        }
+
+        [Fact]
+        public void EveryControlOfBothPagesIsFullyVisible()
+        {
+            using (Form1 form = new Form1())
+            {
+                form.Show();
+                AssertFullyVisible(form);
+                Click(form, "Assets Info");
+                AssertFullyVisible(form);
+            }
+        }
+
         [Fact]
         public void FirstRunWritesTheBackup()
         {
