@@ -42,7 +42,9 @@ namespace BasicRichPresenceApp
         {
             //call this to establish the connection to discords client.
             client = new DiscordRpcClient(mainLine);
+            client.RegisterUriScheme();
             client.Initialize();
+            client.Subscribe(EventType.Join);
            
 
             // If Initialize fails, no presence is sent and no handlers are attached.
@@ -89,7 +91,8 @@ namespace BasicRichPresenceApp
 
      
 
-            // This only reflects the saved flag in slot 40, not the real connection state.
+            // Slot 40 keeps the client's state, so the flag that is shown and saved is real.
+            myargs[40] = client.IsInitialized.ToString();
             setInfoText(bool.Parse(myargs[40])? "Connected" : "Disconected");
             // Handlers are attached after SetPresence, and each Connect adds them to a new client.
             client.OnReady += (sender, e) =>

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -66,23 +68,36 @@ namespace BasicRichPresenceApp.Tests
             }
         }
 
+        /// <summary>
+        /// Pumps the form's messages until done holds, since the client's events reach tbx through
+        /// Invoke.
+        /// </summary>
+        static void WaitFor(Func<bool> done, double seconds = 10)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        static void WriteBackup(Action<string[]> fill)
+        {
+            string[] lines = new string[50];
+            fill(lines);
+            Directory.CreateDirectory(@"info\client.logs");
+            File.WriteAllLines(Backup, lines);
+        }
+
         [Fact]
         public void StartFillsTheFieldsFromTheBackup()
         {
-            string[] lines = new string[50];
-            lines[0] = "in a match";
-            lines[2] = "playing";
-            lines[4] = "4";
-            lines[5] = "90";
-            Directory.CreateDirectory(@"info\client.logs");
-            File.WriteAllLines(Backup, lines);
+            WriteBackup(l => { l[0] = "Details:"; l[2] = "State:"; l[4] = "MaxSize:"; l[5] = "Time:"; });
 
             using (Form1 form = new Form1())
             {
-                Assert.Equal("playing", Box(form, "State:").Text);
-                Assert.Equal("in a match", Box(form, "Details:").Text);
-                Assert.Equal("4", Box(form, "MaxSize:").Text);
-                Assert.Equal("90", Box(form, "Time:").Text);
+                AssertTyped(form, MainPage);
             }
         }
 
@@ -119,7 +134,7 @@ namespace BasicRichPresenceApp.Tests
                 Assert.Equal(50, File.ReadAllLines(Backup).Length);
             }
         }
-    
+
         [Fact]
         public void TypedValuesSurviveThePageSwaps()
         {
@@ -156,6 +171,79 @@ namespace BasicRichPresenceApp.Tests
             using (Form1 form = new Form1())
             {
                 AssertTyped(form, MainPage);
+            }
+        }
+
+        [Fact]
+        public void ConnectSendsTheTypedPresence()
+        {
+            using (StandIn standIn = new StandIn(folder))
+            using (Form1 form = new Form1())
+            {
+                form.mainLine = "123";
+                form.Show();
+                Click(form, "Assets Info");
+                Type(form, AssetsPage);
+                Click(form, "Main Page");
+                Box(form, "State:").Text = "playing";
+                Box(form, "Details:").Text = "in a match";
+                Box(form, "MaxSize:").Text = "4";
+                Box(form, "Time:").Text = "60";
+                Click(form, "Connect");
+                WaitFor(() => form.tbx.Text == "playing" && standIn.Activities.Count == 1);
+                form.client.Dispose();
+
+                Assert.Equal("playing", form.tbx.Text);
+                JObject activity = JObject.Parse(standIn.Activities.Single());
+                Assert.Equal("playing", (string)activity["state"]);
+                Assert.Equal("in a match", (string)activity["details"]);
+                Assert.Equal(new[] { 1, 4 }, activity["party"]["size"].ToObject<int[]>());
+                JToken timestamps = activity["timestamps"];
+                Assert.Equal(60000, (long)timestamps["end"] - (long)timestamps["start"]);
+                Assert.Equal(AssetsPage, new[] { "large_image", "large_text", "small_image", "small_text" }
+                    .Select(key => (string)activity["assets"][key]));
+            }
+        }
+
+        [Fact]
+        public void JoinShowsTheSecretFromTheBackup()
+        {
+            WriteBackup(l => { l[2] = "playing"; l[4] = "2"; l[5] = "30"; l[17] = "secret-17"; });
+
+            using (StandIn standIn = new StandIn(folder))
+            using (Form1 form = new Form1())
+            {
+                form.mainLine = "123";
+                form.Show();
+                Click(form, "Connect");
+                WaitFor(() => form.tbx.Text == "playing");
+                standIn.Join();
+                WaitFor(() => form.tbx.Text == "secret-17");
+                form.client.Dispose();
+
+                Assert.Equal("secret-17", form.tbx.Text);
+            }
+        }
+
+        [Fact]
+        public void ConnectWithNonNumericMaxSizeThrowsAndSendsNoActivity()
+        {
+            using (StandIn standIn = new StandIn(folder))
+            using (Form1 form = new Form1())
+            {
+                form.mainLine = "123";
+                form.Show();
+                Box(form, "MaxSize:").Text = "abc";
+                Box(form, "Time:").Text = "60";
+
+                Assert.Throws<FormatException>(() => Click(form, "Connect"));
+                // A presence would follow soon after the stand-in's READY.
+                WaitFor(() => form.client.CurrentUser != null);
+                WaitFor(() => standIn.Activities.Count > 0, 1);
+                form.client.Dispose();
+
+                Assert.NotNull(form.client.CurrentUser);
+                Assert.Empty(standIn.Activities);
             }
         }
     }
