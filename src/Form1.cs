@@ -34,9 +34,8 @@ namespace BasicRichPresenceApp
             LoadMainPage();
         }
         /// <summary>
-        /// int.Parse on slots 4 and 5 and bool.Parse on slot 40 throw on null or non-numeric text.
-        /// The Connect click handler does not catch, so such input ends the click with an
-        /// exception.
+        /// int.Parse on slots 4 and 5 throws on null or non-numeric text. The Connect click handler
+        /// does not catch, so such input ends the click with an exception.
         /// </summary>
         public void ConnectToDiscord()
         {
