@@ -34,8 +34,9 @@ namespace BasicRichPresenceApp
             LoadMainPage();
         }
         /// <summary>
-        /// int.Parse on slots 4 and 5 throws on null or non-numeric text. The Connect click handler
-        /// does not catch, so such input ends the click with an exception.
+        /// An empty slot 4 or 5 leaves out the party or the countdown. int.Parse throws on
+        /// non-numeric text, and the Connect click handler does not catch, so such input ends the
+        /// click with an exception.
         /// </summary>
         public void ConnectToDiscord()
         {
@@ -56,7 +57,7 @@ namespace BasicRichPresenceApp
             {
 
        
-                Party = new Party()
+                Party = string.IsNullOrEmpty(myargs[4]) ? null : new Party()
                 {
                     ID = "1",
                     Max = int.Parse(myargs[4]),
@@ -76,7 +77,8 @@ namespace BasicRichPresenceApp
                 Timestamps = new Timestamps()
                 {
                     Start = DateTime.UtcNow,
-                    End = DateTime.UtcNow + TimeSpan.FromSeconds(int.Parse(myargs[5])),
+                    End = string.IsNullOrEmpty(myargs[5]) ? (DateTime?)null
+                        : DateTime.UtcNow + TimeSpan.FromSeconds(int.Parse(myargs[5])),
                 },
 
                 Secrets = new Secrets()

@@ -206,6 +206,26 @@ namespace BasicRichPresenceApp.Tests
         }
 
         [Fact]
+        public void ConnectOnTheFirstRunSendsNoPartyAndNoCountdown()
+        {
+            using (StandIn standIn = new StandIn(folder))
+            using (Form1 form = new Form1())
+            {
+                form.mainLine = "123";
+                form.Show();
+                Box(form, "State:").Text = "playing";
+                Click(form, "Connect");
+                WaitFor(() => standIn.Activities.Count == 1);
+                form.client.Dispose();
+
+                JObject activity = JObject.Parse(standIn.Activities.Single());
+                Assert.Equal("playing", (string)activity["state"]);
+                Assert.Null(activity["party"]);
+                Assert.Null(activity["timestamps"]["end"]);
+            }
+        }
+
+        [Fact]
         public void JoinShowsTheSecretFromTheBackup()
         {
             WriteBackup(l => { l[2] = "playing"; l[4] = "2"; l[5] = "30"; l[17] = "secret-17"; });
