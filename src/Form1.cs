@@ -41,6 +41,7 @@ namespace BasicRichPresenceApp
         public void ConnectToDiscord()
         {
             //call this to establish the connection to discords client.
+            client?.Dispose();
             client = new DiscordRpcClient(mainLine);
             client.RegisterUriScheme();
             client.Initialize();
