@@ -399,8 +399,7 @@ namespace BasicRichPresenceApp
             for (int i = 0; i < 50; i++)
             {
 
-                string tempstr = myargs[i];
-                wr.WriteLine(tempstr);
+                wr.WriteLine(myargs[i]);
 
 
             }
@@ -427,8 +426,7 @@ namespace BasicRichPresenceApp
 
                 for (int i = 0; i < 50; i++)
                 {
-                    string lt = r.ReadLine();
-                    myargs[i] = lt;
+                    myargs[i] = r.ReadLine();
 
 
 
@@ -453,7 +451,7 @@ namespace BasicRichPresenceApp
         {
             if (InvokeRequired)
             {
-                Action safeWrite = delegate { setInfoText($"{text}"); };
+                Action safeWrite = delegate { setInfoText(text); };
                 Invoke(safeWrite);
             }
             else
