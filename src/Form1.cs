@@ -396,7 +396,7 @@ namespace BasicRichPresenceApp
             StreamWriter wr = new StreamWriter(pathString + "\\DataBackup.txt");
 
     
-            for (int i = 0; i < 50; i++)
+            for (int i = 0; i < myargs.Length; i++)
             {
 
                 wr.WriteLine(myargs[i]);
@@ -424,7 +424,7 @@ namespace BasicRichPresenceApp
 
 
 
-                for (int i = 0; i < 50; i++)
+                for (int i = 0; i < myargs.Length; i++)
                 {
                     myargs[i] = r.ReadLine();
 
