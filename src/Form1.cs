@@ -102,7 +102,7 @@ namespace BasicRichPresenceApp
                 setInfoText("Ready!");
             };
 
-            client.OnJoin += async (sender, e) =>
+            client.OnJoin += (sender, e) =>
             {
 
                 setInfoText(e.Secret);
