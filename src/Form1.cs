@@ -185,7 +185,7 @@ namespace BasicRichPresenceApp
                 btnAssetInfo.Location = new Point(10, 175);
                 btnAssetInfo.Size = new Size(150, 30);
 
-                btnAssetInfo.Click += (o, eventhandler) =>
+                btnAssetInfo.Click += (o, e) =>
                 {
                     CopyBoxes();
 
@@ -209,7 +209,7 @@ namespace BasicRichPresenceApp
                 btnConnect.Location = new Point(10, 215);
                 btnConnect.Size = new Size(150, 30);
 
-                btnConnect.Click += (o, eventhandler) =>
+                btnConnect.Click += (o, e) =>
                 {
                     CopyBoxes();
 
@@ -225,7 +225,7 @@ namespace BasicRichPresenceApp
                 btnSaveData.Location = new Point(10, 255);
                 btnSaveData.Size = new Size(150, 30);
 
-                btnSaveData.Click += (o, eventhandler) =>
+                btnSaveData.Click += (o, e) =>
                 {
                     CopyBoxes();
                     SaveData();
@@ -332,7 +332,7 @@ namespace BasicRichPresenceApp
                 btnMain.Location = new Point(10, 175);
                 btnMain.Size = new Size(150, 30);
 
-                btnMain.Click += (o, eventhandler) =>
+                btnMain.Click += (o, e) =>
                 {
                     CopyBoxes();
 
